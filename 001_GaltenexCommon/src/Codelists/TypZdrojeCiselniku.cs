@@ -1,0 +1,8 @@
+namespace Galtenex.Common.Codelists
+{
+    public enum TypZdrojeCiselniku
+    {
+        Csv,
+        Xls
+    }
+}
