@@ -11,7 +11,7 @@ namespace Galtenex.Common
 
         public Slovnik(string folder, string code)
         {
-            LoadFile(ref _slovnik, Path.Combine(folder, "Resources", string.Format("Translate\\SLOVNIK_CZ_{0}.txt", code)));
+            LoadFile(ref _slovnik, Path.Combine(folder, "Resources", "Translate", string.Format("SLOVNIK_CZ_{0}.txt", code)));
         }
 
         private void LoadFile(ref Dictionary<string, string> slovnik, string filePath)

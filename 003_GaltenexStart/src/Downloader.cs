@@ -1,4 +1,4 @@
-using Galtenex.Common.Utils;
+using Galtenex.Common.Utility;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -21,6 +21,7 @@ namespace Galtenex.Common.Codelists
 
         public CiselnikImporterBase(IDefiniceCiselniku definice, string sourceFilePath)
         {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             CheckFilePath(sourceFilePath);
 
             Definice = definice;

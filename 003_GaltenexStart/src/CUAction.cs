@@ -1,0 +1,9 @@
+namespace Galtenex.Start
+{
+    public enum CUAction
+    {
+        Ping,
+        GetClientVersion,
+        SaveRemoteZipFile
+    }
+}
