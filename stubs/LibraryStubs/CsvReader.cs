@@ -41,11 +41,12 @@ namespace LumenWorks.Framework.IO.Csv
         // The first record is read at once, so that a malformed one is reported before FieldCount is used.
         private bool ReadRecord()
         {
-            bool read = Parse(reader.Read);
-            while (read && reader.RowFieldCount == 1 && reader.GetString(0) == string.Empty)
+            bool read;
+            do
             {
                 read = Parse(reader.Read);
             }
+            while (read && reader.RowFieldCount == 1 && reader.GetString(0) == string.Empty);
             if (read && reader.RowFieldCount != FieldCount)
             {
                 throw new MalformedCsvException($"Record {reader.RowNumber} has {reader.RowFieldCount} fields, {FieldCount} expected");
