@@ -23,17 +23,17 @@ namespace Galtenex.Common
 
         public static DateTime TruncateSeconds(this DateTime date)
         {
-            return new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, second: 0);
+            return new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, 0, date.Kind);
         }
 
         public static DateTime TruncateMilliseconds(this DateTime date)
         {
-            return new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second);
+            return new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second, date.Kind);
         }
 
         public static DateTime AlterTime(this DateTime date, int hour, int minute = 0, int second = 0)
         {
-            return new DateTime(date.Year, date.Month, date.Day, hour, minute, second);
+            return new DateTime(date.Year, date.Month, date.Day, hour, minute, second, date.Kind);
         }
 
         public static bool IsToday(this DateTime date)

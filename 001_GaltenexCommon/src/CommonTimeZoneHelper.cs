@@ -15,7 +15,7 @@ namespace Galtenex.Common
 
         public static DateTimeOffset ConvertCzechDatetimeToDateTimeOffset(DateTime czechDateTime)
         {
-            return new DateTimeOffset(czechDateTime, CzechTimeZone.BaseUtcOffset);
+            return new DateTimeOffset(czechDateTime, CzechTimeZone.GetUtcOffset(czechDateTime));
         }
 
         public static DateTime ConvertUtcDateTimeToCzech(DateTime utc)

@@ -230,7 +230,7 @@ namespace Galtenex.Common
 
         public static string ToSqlDateString(this DateTime dateTime)
         {
-            return dateTime.ToString(SqlDateFormat);
+            return dateTime.ToString(SqlDateFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToSqlDateString(this DateTimeOffset dateTimeOffset)
@@ -241,7 +241,7 @@ namespace Galtenex.Common
 
         public static string ToSqlDateTimeString(this DateTime dateTime)
         {
-            return dateTime.ToString(SqlDateTimeFormat);
+            return dateTime.ToString(SqlDateTimeFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToSqlDateTimeString(this DateTimeOffset dateTimeOffset)
@@ -252,7 +252,7 @@ namespace Galtenex.Common
 
         public static string ToSqlDateTimeWithSecondsString(this DateTime dateTime)
         {
-            return dateTime.ToString(SqlDateTimeWithSecondsFormat);
+            return dateTime.ToString(SqlDateTimeWithSecondsFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToSqlDateTimeWithSecondsString(this DateTimeOffset dateTimeOffset)
@@ -263,7 +263,7 @@ namespace Galtenex.Common
 
         public static string ToSqlDateTimeWithMillisecondsString(this DateTime dateTime)
         {
-            return dateTime.ToString(SqlDateTimeWithMillisecondsFormat);
+            return dateTime.ToString(SqlDateTimeWithMillisecondsFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToSqlDateTimeWithMillisecondsString(this DateTimeOffset dateTimeOffset)
@@ -274,7 +274,7 @@ namespace Galtenex.Common
 
         public static string ToSqlDateTimeOffsetString(this DateTimeOffset dateTimeOffset)
         {
-            return dateTimeOffset.ToString(SqlDateTimeOffsetFormat);
+            return dateTimeOffset.ToString(SqlDateTimeOffsetFormat, CultureInfo.InvariantCulture);
         }
         #endregion
 
@@ -283,7 +283,7 @@ namespace Galtenex.Common
 
         public static string ToFilenameDateString(this DateTime dateTime)
         {
-            return dateTime.ToString(SqlDateFormat);
+            return dateTime.ToString(SqlDateFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToFilenameDateString(this DateTimeOffset dateTimeOffset)
@@ -298,7 +298,7 @@ namespace Galtenex.Common
 
         public static string ToTimestampString(this DateTime dateTime)
         {
-            return dateTime.ToString(TimeStampFormat);
+            return dateTime.ToString(TimeStampFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToTimestampString(this DateTimeOffset dateTimeOffset)
@@ -317,7 +317,7 @@ namespace Galtenex.Common
         {
             if (dateTime.HasValue)
             {
-                return dateTime.Value.ToString(HL7DateFormat);
+                return dateTime.Value.ToString(HL7DateFormat, CultureInfo.InvariantCulture);
             }
 
             return string.Empty;
@@ -325,22 +325,22 @@ namespace Galtenex.Common
 
         public static string ToHL7DateTimeString(this DateTime dateTime)
         {
-            return dateTime.ToString(HL7DateTimeFormat);
+            return dateTime.ToString(HL7DateTimeFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToHL7DateTimeWithSecondsString(this DateTime dateTime)
         {
-            return dateTime.ToString(HL7DateTimeWithSecondsFormat);
+            return dateTime.ToString(HL7DateTimeWithSecondsFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToHL7DateTimeString(this DateTimeOffset dateTimeOffset)
         {
-            return CommonTimeZoneHelper.ConvertDatetimeOffsetToCzechDateTime(dateTimeOffset).ToString(HL7DateTimeFormat);
+            return CommonTimeZoneHelper.ConvertDatetimeOffsetToCzechDateTime(dateTimeOffset).ToString(HL7DateTimeFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToHL7DateTimeWithSecondsString(this DateTimeOffset dateTimeOffset)
         {
-            return CommonTimeZoneHelper.ConvertDatetimeOffsetToCzechDateTime(dateTimeOffset).ToString(HL7DateTimeWithSecondsFormat);
+            return CommonTimeZoneHelper.ConvertDatetimeOffsetToCzechDateTime(dateTimeOffset).ToString(HL7DateTimeWithSecondsFormat, CultureInfo.InvariantCulture);
         }
 
         public static DateTime FromTimestampString(string str)

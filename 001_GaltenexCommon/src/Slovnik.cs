@@ -22,7 +22,7 @@ namespace Galtenex.Common
                 var radek = line.Split('|');
                 if (!slovnik.ContainsKey(radek[0]))
                 {
-                    if (!string.IsNullOrEmpty(radek[1]))
+                    if (radek.Length > 1 && !string.IsNullOrEmpty(radek[1]))
                     {
                         slovnik.Add(radek[0], radek[1]);
                     }

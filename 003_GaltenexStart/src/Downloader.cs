@@ -22,8 +22,9 @@ namespace Galtenex.Start
                 {
                     var zipfile = za.GetFile(filename);
                     using (var stream = new FileStream(Path.Combine(dirToSave, zipfile.Name), FileMode.Create))
+                    using (var zipStream = zipfile.GetStream(FileMode.Open, FileAccess.Read))
                     {
-                        zipfile.GetStream(FileMode.Open, FileAccess.Read).CopyTo(stream);
+                        zipStream.CopyTo(stream);
                     }
                 }
             }

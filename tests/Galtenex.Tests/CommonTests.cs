@@ -27,7 +27,7 @@ namespace Galtenex.Tests
 
             string folder = FileSystemHelper.GetTempPath("Slovniky", Guid.NewGuid().ToString());
             Directory.CreateDirectory(Path.Combine(folder, "Resources", "Translate"));
-            File.WriteAllLines(Path.Combine(folder, "Resources", "Translate", "SLOVNIK_CZ_EN.txt"), new[] { "Dobrý den|Good day", "Nashledanou|", "Soubor {0} má {1} řádků|File {0} has {1} lines" });
+            File.WriteAllLines(Path.Combine(folder, "Resources", "Translate", "SLOVNIK_CZ_EN.txt"), new[] { "Dobrý den|Good day", "Nashledanou|", "Soubor {0} má {1} řádků|File {0} has {1} lines", "" });
             Localization.Initialize(new TestLocalizationSettings { SlovnikyFolder = folder });
             Localization.Language = "EN";
 
@@ -85,6 +85,8 @@ namespace Galtenex.Tests
 
             FileSystemHelper.CopyFolder(Path.Combine(root, "zdroj"), Path.Combine(root, "cil"), "Prilohy");
             string copied = Path.Combine(root, "cil", "Prilohy", "podslozka", "a.txt");
+            new DirectoryInfo(Path.Combine(root, "zdroj", "Prilohy", "podslozka")).DeepCopy(Path.Combine(root, "kopie"));
+            Assert.Equal("obsah", File.ReadAllText(Path.Combine(root, "kopie", "a.txt")));
             await FileSystemHelper.CopyFileAsync(copied, Path.Combine(root, "c.txt"));
 
             Assert.StartsWith(Path.Combine(Path.GetTempPath(), "Galtenex", "Testy"), root);

@@ -61,6 +61,7 @@ namespace Galtenex.Tests
             Assert.Equal("1. 7. 2026, 12:00", new DateTimeOffset(2026, 7, 1, 10, 0, 0, TimeSpan.Zero).ToGaltenexDateTimeString());
             Assert.Equal("202607011200", new DateTimeOffset(2026, 7, 1, 10, 0, 0, TimeSpan.Zero).ToHL7DateTimeString());
             Assert.Equal(new DateTimeOffset(2026, 1, 15, 11, 0, 0, TimeSpan.FromHours(1)), CommonTimeZoneHelper.ConvertCzechDatetimeToDateTimeOffset(new DateTime(2026, 1, 15, 11, 0, 0)));
+            Assert.Equal(new DateTimeOffset(2026, 7, 1, 12, 0, 0, TimeSpan.FromHours(2)), CommonTimeZoneHelper.ConvertCzechDatetimeToDateTimeOffset(new DateTime(2026, 7, 1, 12, 0, 0)));
             Assert.Equal(new DateTime(2026, 1, 15, 11, 0, 0), CommonTimeZoneHelper.ConvertDateTimeWithSpecifiedTimeZoneToCzech(new DateTime(2026, 1, 15, 5, 0, 0), TimeZoneInfo.FindSystemTimeZoneById("America/New_York")));
         }
 

@@ -3,8 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Security;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
 using Galtenex.Common.Certificates;
 using Galtenex.Common.Email;
 using MimeKit;
@@ -99,6 +101,52 @@ namespace Galtenex.Tests
             {
                 Count++;
             }
+        }
+
+        private static bool ClientGoesOnOverTls(string user, string clientCertificatePath, string deployment)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var handshake = Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var reader = new StreamReader(stream);
+                    var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" };
+                    writer.WriteLine("220 test");
+                    reader.ReadLine();
+                    writer.WriteLine("250-test");
+                    writer.WriteLine("250 STARTTLS");
+                    reader.ReadLine();
+                    writer.WriteLine("220 go");
+                    try
+                    {
+                        var ssl = new SslStream(stream);
+                        ssl.AuthenticateAsServer(CreateCertificate());
+                        return new StreamReader(ssl).ReadLine() != null;
+                    }
+                    catch (Exception)
+                    {
+                        return false;
+                    }
+                }
+            });
+            Assert.ThrowsAny<Exception>(() => CommonEmailHelper.Send(null, "lekar@example.cz", "Vysledky", "Text", false, new NotificationAttachment[0], null, null, "system@example.cz", "Galtenex", null,
+                "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port.ToString(), user, "heslo", false, clientCertificatePath, "heslo", deployment, new CountingLogger()));
+            listener.Stop();
+            return handshake.Result;
+        }
+
+        [Fact]
+        public void InvalidServerCertificateIsRefused()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pfx");
+            var request = new CertificateRequest("CN=Postak", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            File.WriteAllBytes(path, request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)).Export(X509ContentType.Pfx, "heslo"));
+
+            Assert.False(ClientGoesOnOverTls("uzivatel", null, "IXRENO"));
+            Assert.False(ClientGoesOnOverTls(null, path, "DEV"));
         }
 
         [Fact]

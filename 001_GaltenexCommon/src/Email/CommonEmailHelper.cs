@@ -16,6 +16,7 @@ namespace Galtenex.Common.Email
 {
     public static class CommonEmailHelper
     {
+        [ThreadStatic]
         static X509Certificate2 myActualCertificate;
         static int myCustomCertificateThreadId;
 
@@ -176,7 +177,7 @@ namespace Galtenex.Common.Email
                     serverCertificateValidationCallBackLogger.Log(sender, certificate, chain, sslPolicyErrors, "CommonEmailHelper.CustomCertificateValidation");
                     if (myActualCertificate.Subject.Contains("CN=Postak"))
                     {
-                        return true;
+                        return false;
                     }
                     else
                     {
@@ -195,7 +196,7 @@ namespace Galtenex.Common.Email
         {
             serverCertificateValidationCallBackLogger.Log(sender, certificate, chain, sslPolicyErrors, "CommonEmailHelper.CustomIXRENOCertificateValidation");
 
-            return true;
+            return sslPolicyErrors == SslPolicyErrors.None;
         }
 
 

@@ -12,6 +12,7 @@ namespace Galtenex.Common.Utility
 
         public static void DeepCopy(this DirectoryInfo sourceDirectory, string destinationDirectory)
         {
+            Directory.CreateDirectory(destinationDirectory);
             //Now Create all of the directories
             foreach (string dirPath in Directory.GetDirectories(sourceDirectory.FullName, "*",
                 SearchOption.AllDirectories))
