@@ -71,9 +71,9 @@ namespace Galtenex.Tests
                 null, null, null, null, true, null, null, "DEV", null));
         }
 
-        private static X509Certificate2 CreateCertificate()
+        private static X509Certificate2 CreateCertificate(string subject = "CN=Galtenex Test")
         {
-            var request = new CertificateRequest("CN=Galtenex Test", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var request = new CertificateRequest(subject, RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             return request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
         }
 
@@ -142,8 +142,7 @@ namespace Galtenex.Tests
         public void InvalidServerCertificateIsRefused()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pfx");
-            var request = new CertificateRequest("CN=Postak", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            File.WriteAllBytes(path, request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)).Export(X509ContentType.Pfx, "heslo"));
+            File.WriteAllBytes(path, CreateCertificate("CN=Postak").Export(X509ContentType.Pfx, "heslo"));
 
             Assert.False(ClientGoesOnOverTls("uzivatel", null, "IXRENO"));
             Assert.False(ClientGoesOnOverTls(null, path, "DEV"));
