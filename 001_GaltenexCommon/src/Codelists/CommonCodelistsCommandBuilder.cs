@@ -270,19 +270,19 @@ namespace Galtenex.Common.Codelists
 
         public static void AddDataExportViewUpdate(IDefiniceCiselniku definition, SqlCommand command)
         {
-            var columNames = definition.SloupceProExport
+            var columnNames = definition.SloupceProExport
                 .OrderBy(x => x.IsRecordCodeColumn ? 0 : 1)
                 .Select(x => x.RecordName.MakeSimpleSafe(CodelistsConstants.AllowedCharsInColumnName))
                 .Union(CommonEnumerableHelper.Values(new[] { CodelistsConstants.CNPlatnostOd, CodelistsConstants.CNPlatnostDo }));
 
-            if (columNames.Any())
+            if (columnNames.Any())
             {
-                string commandSql = GetSharedDataExportViewUpdateCommandText(columNames, definition.SharedDataExportViewName, definition.SharedDataStorageTableName);
+                string commandSql = GetSharedDataExportViewUpdateCommandText(columnNames, definition.SharedDataExportViewName, definition.SharedDataStorageTableName);
                 command.AppendCommandText(commandSql);
 
                 if (definition.PovolitUzivatelskeCiselniky)
                 {
-                    commandSql = GetUserDataExportViewUpdateCommandText(columNames, definition.UserDataExportViewName, definition.UserDataStorageTableName);
+                    commandSql = GetUserDataExportViewUpdateCommandText(columnNames, definition.UserDataExportViewName, definition.UserDataStorageTableName);
                     command.AppendCommandText(commandSql);
                 }
             }

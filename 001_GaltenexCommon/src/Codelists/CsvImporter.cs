@@ -12,7 +12,7 @@ namespace Galtenex.Common.Codelists
     {
         private Encoding Kodovani { get; set; }
 
-        public CsvImporter(IDefiniceCiselniku definice, string sourceFilePaht) : base(definice, sourceFilePaht)
+        public CsvImporter(IDefiniceCiselniku definice, string sourceFilePath) : base(definice, sourceFilePath)
         {
             Kodovani = Encoding.GetEncoding(definice.Kodovani);
         }

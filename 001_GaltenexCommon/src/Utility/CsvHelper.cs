@@ -37,7 +37,7 @@ namespace Galtenex.Common.Utility
             return dataTable;
         }
 
-        private static void FillDataTableInternal(Stream stream, char delimiter, Encoding encoding, bool hasHeader, DataTable dataTale, string[] columns = null)
+        private static void FillDataTableInternal(Stream stream, char delimiter, Encoding encoding, bool hasHeader, DataTable dataTable, string[] columns = null)
         {
             using (var sr = CreateStreamReader(stream, encoding))
             {
@@ -50,7 +50,7 @@ namespace Galtenex.Common.Utility
                             csvReader.FieldCount));
                     }
 
-                    FillDataTable(dataTale, csvReader, columns);
+                    FillDataTable(dataTable, csvReader, columns);
                 }
             }
         }
