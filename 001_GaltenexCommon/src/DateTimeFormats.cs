@@ -283,7 +283,7 @@ namespace Galtenex.Common
 
         public static string ToFilenameDateString(this DateTime dateTime)
         {
-            return dateTime.ToString(SqlDateFormat, CultureInfo.InvariantCulture);
+            return dateTime.ToString(FilenameDateFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToFilenameDateString(this DateTimeOffset dateTimeOffset)

@@ -12,7 +12,7 @@ namespace Galtenex.Common
         public static DateTime Yesterday => Today.AddDays(-1);
 
         public static DateTimeOffset OffsetNow => DateTimeOffset.Now;
-        public static DateTimeOffset OffsetToday => (DateTimeOffset)DateTimeOffset.Now.Date;
+        public static DateTimeOffset OffsetToday => DateTimeOffset.Now.Date;
 
         static DateTimeSource()
         {

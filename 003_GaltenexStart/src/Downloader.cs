@@ -36,9 +36,9 @@ namespace Galtenex.Start
             UriBuilder uriBuilder = new UriBuilder(Settings.Latest_Revision_URL + "/GetResource");
             uriBuilder.Query = "ResourceName=" + fileName + "&ResourceType=Module";
 
-            var request = (HttpWebRequest)WebRequest.Create(uriBuilder.Uri);
+            var request = WebRequest.Create(uriBuilder.Uri);
             request.Method = "Get";
-            using (WebResponse response = (HttpWebResponse)request.GetResponse())
+            using (WebResponse response = request.GetResponse())
             {
                 using (Stream responseStream = response.GetResponseStream())
                 {
@@ -56,10 +56,10 @@ namespace Galtenex.Start
         {
             UriBuilder uriBuilder = new UriBuilder(Settings.Latest_Revision_URL + "/GetVersion");
 
-            var request = (HttpWebRequest)WebRequest.Create(uriBuilder.Uri);
+            var request = WebRequest.Create(uriBuilder.Uri);
             request.Method = "Get";
 
-            using (WebResponse response = (HttpWebResponse)request.GetResponse())
+            using (WebResponse response = request.GetResponse())
             {
                 return response.Headers.Get("ClientVersion");
             }
@@ -74,13 +74,13 @@ namespace Galtenex.Start
         {
             UriBuilder uriBuilder = new UriBuilder(Settings.Latest_Revision_URL + "/Ping");
 
-            var request = (HttpWebRequest)WebRequest.Create(uriBuilder.Uri);
+            var request = WebRequest.Create(uriBuilder.Uri);
             request.Method = "Get";
             try
             {
-                using (WebResponse response = (HttpWebResponse)request.GetResponse())
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
-                    return ((HttpWebResponse)response).StatusCode == HttpStatusCode.OK;
+                    return response.StatusCode == HttpStatusCode.OK;
                 }
             }
             catch

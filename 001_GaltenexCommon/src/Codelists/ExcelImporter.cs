@@ -14,14 +14,11 @@ namespace Galtenex.Common.Codelists
         public ExcelImporter(IDefiniceCiselniku definice, string sourceFilePath)
             : base(definice, sourceFilePath)
         {
-            ;
         }
 
         public override CiselnikImporterResult Import()
         {
             var result = new CiselnikImporterResult();
-            var availableColumns = Definice.SloupceProImport.Select(x => x.RecordName).ToArray(); //dostupné sloupce ciselniku
-
             result.ParsedData = ExcelToDataTable(); // Prevod Excel souboru na DataTable
 
             return result;

@@ -136,9 +136,8 @@ namespace Galtenex.Common.Email
                 throw new InvalidOperationException("Chybí konfigurace SMTP na serveru. Kontaktuje podporu.");
             }
             var client = new SmtpClient(smtpServerUrl);
-            var ok1 = smtpPort;
             int port;
-            if (int.TryParse(ok1, out port))
+            if (int.TryParse(smtpPort, out port))
             {
                 client.Port = port;
             }
